@@ -52,7 +52,7 @@ public sealed class KuCoinDirectClient : IDisposable
 
     private long falseDownUntilTicksUtc;
 
-    private BrokerOverviewModel? brokerOverviewCache;
+    private BrokerBusinessModel? brokerOverviewCache;
 
     private DateTime brokerOverviewLoadedUtc;
 

@@ -14,9 +14,21 @@ public sealed class DashboardDocument
     public RouteSnapshotModel Standard { get; set; } = new();
     public RouteSnapshotModel Lead { get; set; } = new();
     public LeadBusinessModel LeadBusiness { get; set; } = new();
-    public BrokerOverviewModel Broker { get; set; } = new();
+    public BrokerBusinessModel Broker { get; set; } = new();
     public AnalyticsOverviewModel Analytics { get; set; } = new();
     public List<AlertModel> Alerts { get; set; } = [];
+}
+
+public sealed class RouteSnapshotModel
+{
+}
+
+public sealed class LeadBusinessModel
+{
+}
+
+public sealed class AlertModel
+{
 }
 
 public sealed class BotHealthModel

@@ -81,4 +81,22 @@ internal static partial class EncryptedFileCache
         }
         finally { DeleteFile(tempPath); Wipe(key); Wipe(plaintext); Wipe(nonce); Wipe(tag); Wipe(ciphertext); Wipe(output); }
     }
+
+    /// <summary>The cache key kept in secure storage, made and stored on first use.</summary>
+    private static async Task<byte[]> GetKeyAsync()
+    {
+        var stored = await SecureStorage.GetAsync(KeyStorageKey);
+        if (!string.IsNullOrEmpty(stored)) return Convert.FromBase64String(stored);
+        var key = RandomNumberGenerator.GetBytes(KeySize);
+        await SecureStorage.SetAsync(KeyStorageKey, Convert.ToBase64String(key));
+        return key;
+    }
+
+    private static void DeleteFile(string path)
+    {
+        try { File.Delete(path); }
+        catch (Exception x) when (x is IOException or UnauthorizedAccessException) { }
+    }
+
+    private static void Wipe(byte[]? buffer) => CryptographicOperations.ZeroMemory(buffer);
 }

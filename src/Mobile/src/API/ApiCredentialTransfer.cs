@@ -65,6 +65,8 @@ public static partial class ApiCredentialTransfer
 
     private static readonly JsonSerializerOptions JsonOptions = MakeJsonOptions();
 
+    private static JsonSerializerOptions MakeJsonOptions() => new();
+
     private sealed class TransferEnvelope
     {
         [JsonPropertyName("v")] public int Version { get; set; }
