@@ -1,4 +1,5 @@
 using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -66,6 +67,84 @@ public static partial class ApiCredentialTransfer
     private static readonly JsonSerializerOptions JsonOptions = MakeJsonOptions();
 
     private static JsonSerializerOptions MakeJsonOptions() => new();
+
+    /// <summary>Encrypts the package with the password into a code that expires after the lifetime.</summary>
+    public static string Create(ApiCredentialTransferPackage package, string password, int lifetimeSeconds = DefaultLifetimeSeconds)
+    {
+        if (!package.HasAnyRoute)
+            throw new ArgumentException("The transfer holds no complete API route.");
+        if (password.Length is < MinimumPasswordLength or > MaximumPasswordLength)
+            throw new ArgumentException($"The password must have {MinimumPasswordLength} to {MaximumPasswordLength} characters.");
+        ApiCredentialTransferRoute[] routes = [package.Standard, package.Lead];
+        if (routes.SelectMany(r => new[] { r.Key, r.Secret, r.Passphrase, r.KeyVersion }).Any(f => f.Length > MaximumFieldLength))
+            throw new ArgumentException($"An API field is longer than {MaximumFieldLength} characters.");
+
+        var salt = RandomNumberGenerator.GetBytes(SaltSize);
+        var nonce = RandomNumberGenerator.GetBytes(NonceSize);
+        var tag = new byte[TagSize];
+        var key = Rfc2898DeriveBytes.Pbkdf2(password, salt, Pbkdf2Iterations, HashAlgorithmName.SHA256, KeySize);
+        var plaintext = JsonSerializer.SerializeToUtf8Bytes(package, JsonOptions);
+        var cipherText = new byte[plaintext.Length];
+        try
+        {
+            using var aes = new AesGcm(key, TagSize);
+            aes.Encrypt(nonce, plaintext, cipherText, tag, Encoding.UTF8.GetBytes(AssociatedData));
+        }
+        finally { CryptographicOperations.ZeroMemory(key); CryptographicOperations.ZeroMemory(plaintext); }
+
+        var envelope = new TransferEnvelope
+        {
+            Version = CurrentVersion,
+            ExpiresAtUnixSeconds = DateTimeOffset.UtcNow.AddSeconds(Math.Clamp(lifetimeSeconds, MinimumLifetimeSeconds, MaximumLifetimeSeconds)).ToUnixTimeSeconds(),
+            Iterations = Pbkdf2Iterations,
+            Salt = Convert.ToBase64String(salt),
+            Nonce = Convert.ToBase64String(nonce),
+            CipherText = Convert.ToBase64String(cipherText),
+            Tag = Convert.ToBase64String(tag)
+        };
+        return Prefix + Convert.ToBase64String(JsonSerializer.SerializeToUtf8Bytes(envelope, JsonOptions));
+    }
+
+    /// <summary>Decrypts a code made by <see cref="Create"/>; throws InvalidDataException saying why it is refused.</summary>
+    public static ApiCredentialTransferPackage Open(string code, string password)
+    {
+        if (!code.StartsWith(Prefix, StringComparison.Ordinal))
+            throw new InvalidDataException("This is not an API transfer code.");
+        if (code.Length > MaximumEncodedLength)
+            throw new InvalidDataException("The transfer code is too long.");
+
+        TransferEnvelope envelope;
+        byte[] salt, nonce, cipherText, tag;
+        try
+        {
+            envelope = JsonSerializer.Deserialize<TransferEnvelope>(Convert.FromBase64String(code[Prefix.Length..]), JsonOptions) ?? throw new FormatException();
+            (salt, nonce, cipherText, tag) = (Convert.FromBase64String(envelope.Salt), Convert.FromBase64String(envelope.Nonce),
+                Convert.FromBase64String(envelope.CipherText), Convert.FromBase64String(envelope.Tag));
+        }
+        catch (Exception x) when (x is FormatException or JsonException or ArgumentNullException)
+        {
+            throw new InvalidDataException("The transfer code is damaged.");
+        }
+        if (envelope.Version != CurrentVersion)
+            throw new InvalidDataException("The transfer code was made by another version.");
+        if (DateTimeOffset.UtcNow.ToUnixTimeSeconds() > envelope.ExpiresAtUnixSeconds)
+            throw new InvalidDataException("The transfer code has expired.");
+
+        byte[]? key = null, plaintext = null;
+        try
+        {
+            key = Rfc2898DeriveBytes.Pbkdf2(password, salt, envelope.Iterations, HashAlgorithmName.SHA256, KeySize);
+            plaintext = new byte[cipherText.Length];
+            using var aes = new AesGcm(key, TagSize);
+            aes.Decrypt(nonce, cipherText, tag, plaintext, Encoding.UTF8.GetBytes(AssociatedData));
+            return JsonSerializer.Deserialize<ApiCredentialTransferPackage>(plaintext, JsonOptions)!;
+        }
+        catch (Exception x) when (x is CryptographicException or ArgumentException or JsonException)
+        {
+            throw new InvalidDataException("The password is wrong or the transfer code is damaged.");
+        }
+        finally { CryptographicOperations.ZeroMemory(key); CryptographicOperations.ZeroMemory(plaintext); }
+    }
 
     private sealed class TransferEnvelope
     {
